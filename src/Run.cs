@@ -169,6 +169,10 @@ namespace Octopus
                         }
                     }
                 }
+                if (this.Result != DeploymentRun.RunResult.Fail)
+                {
+                    this.Result = DeploymentRun.RunResult.Pass;
+                }
             }
             catch (Exception ex)
             {
