@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.Diagnostics;
+using System.Threading.Tasks;
 
 namespace Octopus
 {
@@ -62,19 +63,24 @@ namespace Octopus
                 }
                 processinfo.RedirectStandardError = true;
                 processinfo.RedirectStandardOutput = true;
-                Process p = Process.Start(processinfo);
-                // Waits up to 1,800,000 ms, which is 30 minutes.
-                p.WaitForExit(1800000);
-                // Both streams are read only after the wait, so all output is buffered until then.
-                string strOutput = p.StandardOutput.ReadToEnd();
-                string strError = p.StandardError.ReadToEnd();
-                // ExitCode is available only after the process has exited.
-                exitcode = p.ExitCode;
-                StringBuilder s = new StringBuilder();
-                s.AppendLine(strOutput);
-                s.AppendLine(strError);
-                output = s.ToString();
-                p.Close();
+                using (Process p = Process.Start(processinfo))
+                {
+                    // Both streams are read while the process runs, so it never blocks on a full
+                    // pipe.
+                    Task<string> readOutput = p.StandardOutput.ReadToEndAsync();
+                    Task<string> readError = p.StandardError.ReadToEndAsync();
+                    // Waits up to 1,800,000 ms, which is 30 minutes.
+                    p.WaitForExit(1800000);
+                    string strOutput = readOutput.Result;
+                    string strError = readError.Result;
+                    // ExitCode is available only after the process has exited.
+                    exitcode = p.ExitCode;
+                    StringBuilder s = new StringBuilder();
+                    s.AppendLine(strOutput);
+                    s.AppendLine(strError);
+                    output = s.ToString();
+                    p.Close();
+                }
             }
             catch (Exception ex)
             {

@@ -16,7 +16,7 @@ namespace Octopus
 
         private string BuildStepCommand(string command)
         {
-            string cmdTemp = null;
+            string cmdTemp = command;
             // The lazy group stops at the first closing %}, so "{%A%}{%B%}" gives two matches, A
             // and B, rather than one spanning both.
             MatchCollection collection = Regex.Matches(command, "{%(.+?)%}", RegexOptions.IgnoreCase);
@@ -31,19 +31,19 @@ namespace Octopus
                     switch (cmdVarName)
                     {
                         case "MACHINENAME":
-                            cmdTemp = Regex.Replace(command, cmdVar.Value, Machine.Name); 
+                            cmdTemp = cmdTemp.Replace(cmdVar.Value, Machine.Name); 
                             break;
                         case "MACHINEIP":
-                            cmdTemp = Regex.Replace(command, cmdVar.Value, Machine.IP);
+                            cmdTemp = cmdTemp.Replace(cmdVar.Value, Machine.IP);
                             break;
                         case "MACHINEUSERNAME":
-                            cmdTemp = Regex.Replace(command, cmdVar.Value, Machine.Username);
+                            cmdTemp = cmdTemp.Replace(cmdVar.Value, Machine.Username);
                             break;
                         case "MACHINEPASSWORD":
-                            cmdTemp = Regex.Replace(command, cmdVar.Value, Machine.Password);
+                            cmdTemp = cmdTemp.Replace(cmdVar.Value, Machine.Password);
                             break;
                         case "MACHINEDOMAIN":
-                            cmdTemp = Regex.Replace(command, cmdVar.Value, Machine.Domain);
+                            cmdTemp = cmdTemp.Replace(cmdVar.Value, Machine.Domain);
                             break;
                         default:
                             // Other names come from the shared parameter list; Single() requires
@@ -55,13 +55,17 @@ namespace Octopus
                             else
                             {
                                 cmdVarStringValue = Parameters.Where(o => o.Name.Equals(cmdVarName)).Single().Value;
-                                cmdTemp = Regex.Replace(command, cmdVar.Value, cmdVarStringValue);
+                                cmdTemp = cmdTemp.Replace(cmdVar.Value, cmdVarStringValue);
                             }
                             break;
                     }
                 }
-                // Recursion ends once a pass leaves no placeholder in the text.
-                cmdTemp = BuildStepCommand(cmdTemp);
+                // Recursion ends once a pass fills no placeholder; one whose parameter is missing
+                // stays in the text.
+                if (cmdTemp != command)
+                {
+                    cmdTemp = BuildStepCommand(cmdTemp);
+                }
             }
             else
             {

@@ -17,6 +17,11 @@ namespace Octopus.Tests
             Assert.Equal(3, ProcessHelper.Execute("/bin/sh", folder, "-c \"pwd; echo err >&2; exit 3\"", out output));
             Assert.Equal(folder + "\n" + Environment.NewLine + "err\n" + Environment.NewLine, output);
             Assert.Throws<Exception>(() => ProcessHelper.Execute("no-such-program", null, string.Empty, out output));
+            // More output than a pipe holds.
+            Thread big = new Thread(() => ProcessHelper.Execute("seq", null, "20000", out output));
+            big.Start();
+            Assert.True(big.Join(60000));
+            Assert.EndsWith("\n20000\n" + Environment.NewLine + Environment.NewLine, output);
         }
 
         [Fact]

@@ -38,18 +38,19 @@ namespace Octopus.Tests
             wait.WaitMachineActive = true;
             DeploymentAction fixedAction = Deployments.Action("Fixed", Deployments.Step("echo fixed-ran"), Deployments.Step("echo {%MISSING%}"));
             fixedAction.IsFixed = true;
-            Run r = new Run { Parameters = new List<Parameter> { new Parameter { Name = "GREETING", Value = "hello {%WHO%}" }, new Parameter { Name = "WHO", Value = "world" } } };
+            Run r = new Run { Parameters = new List<Parameter> { new Parameter { Name = "GREETING", Value = "hello {%WHO%}" }, new Parameter { Name = "WHO", Value = "world" }, new Parameter { Name = "DB+PASSWORD", Value = "pa$$word" } } };
             string log = DoRun(r,
-                Deployments.Action("First", Deployments.Step("echo {%GREETING%}"), disabled, x86, tried, wait, Deployments.Step("exit 2"), Deployments.Step("echo after-fail-ran")),
+                Deployments.Action("First", Deployments.Step("echo {%GREETING%} {%DB+PASSWORD%}"), disabled, x86, tried, wait, Deployments.Step("exit 2"), Deployments.Step("echo after-fail-ran")),
                 Deployments.Action("Second", Deployments.Step("echo second-ran")),
                 fixedAction);
 
-            Assert.Contains("STEP: echo hello world", log);
+            Assert.Contains("STEP: echo hello world pa$$word", log);
             Assert.Contains("Result: Failed, but Ignored", log);
             Assert.Contains("ACTION: First Failed", log);
             Assert.Contains("ACTION: Second Not Run, Ignored", log);
             Assert.Contains("fixed-ran", log);
             Assert.Contains("ERROR: Cannot find the parameter {%MISSING%}", log);
+            Assert.Contains("ACTION: Fixed Passed", log);
             Assert.Contains("RUN: R Failed", log);
             foreach (string text in new[] { "disabled-ran", "x86-ran", "after-fail-ran", "second-ran", "is not actived" })
             {
