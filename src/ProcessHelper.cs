@@ -33,27 +33,27 @@ namespace Octopus
         /// </summary>
         /// <param name="appPath">The full path of application.</param>
         /// <param name="workingdirectory">Working directory.</param>
-        /// <param name="arugments">The parameters of the application.</param>
+        /// <param name="arguments">The parameters of the application.</param>
         /// <param name="output">The application output.</param>
-        public static int Execute(string appPath, string workingdirectory, string arugments, out string output)
+        public static int Execute(string appPath, string workingdirectory, string arguments, out string output)
         {
-            return ProcessHelper.Execute(appPath, workingdirectory, arugments, out output, false);
+            return ProcessHelper.Execute(appPath, workingdirectory, arguments, out output, false);
         }
 
         /// <summary>
         /// Runs with no window and captures stdout and stderr, returning the exit code. Output is
         /// stdout then stderr, each followed by a newline.
         /// </summary>
-        public static int Execute(string appPath, string workingdirectory, string arugments, out string output, bool showCommand)
+        public static int Execute(string appPath, string workingdirectory, string arguments, out string output, bool showCommand)
         {
             int exitcode;
             try
             {
                 if (showCommand)
                 {
-                    Console.WriteLine(string.Format("{0} {1}", appPath, arugments));
+                    Console.WriteLine(string.Format("{0} {1}", appPath, arguments));
                 }
-                ProcessStartInfo processinfo = new ProcessStartInfo(appPath, arugments);
+                ProcessStartInfo processinfo = new ProcessStartInfo(appPath, arguments);
                 processinfo.CreateNoWindow = true;
                 processinfo.UseShellExecute = false;
                 if (!string.IsNullOrEmpty(workingdirectory))
