@@ -22,7 +22,6 @@ namespace Octopus
             MatchCollection collection = Regex.Matches(command, "{%(.+?)%}", RegexOptions.IgnoreCase);
             if (collection.Count > 0)
             {
-                string cmdVarStringValue; 
                 foreach (Match cmdVar in collection)
                 {
                     string cmdVarName = cmdVar.Groups[1].Value;
@@ -54,8 +53,7 @@ namespace Octopus
                             }
                             else
                             {
-                                cmdVarStringValue = Parameters.Where(o => o.Name.Equals(cmdVarName)).Single().Value;
-                                cmdTemp = cmdTemp.Replace(cmdVar.Value, cmdVarStringValue);
+                                cmdTemp = cmdTemp.Replace(cmdVar.Value, Parameters.Where(o => o.Name.Equals(cmdVarName)).Single().Value);
                             }
                             break;
                     }
